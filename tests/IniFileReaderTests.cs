@@ -1,23 +1,10 @@
-using System;
 using System.IO;
 using Xunit;
 
 namespace ZipInterop.Tests
 {
-    public class IniFileReaderTests : IDisposable
+    public class IniFileReaderTests : TemporaryFolderTest
     {
-        readonly string m_strRoot = Path.Combine(Path.GetTempPath(), "ZipInteropTests", Guid.NewGuid().ToString("N"));
-
-        public IniFileReaderTests()
-        {
-            Directory.CreateDirectory(m_strRoot);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(m_strRoot, true);
-        }
-
         [Fact]
         public void ReadsTheKeyOfTheSectionElseTheDefault()
         {

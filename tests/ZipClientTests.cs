@@ -8,21 +8,14 @@ using Xunit;
 
 namespace ZipInterop.Tests
 {
-    public class ZipClientTests : IDisposable
+    public class ZipClientTests : TemporaryFolderTest
     {
-        readonly string m_strRoot = Path.Combine(Path.GetTempPath(), "ZipInteropTests", Guid.NewGuid().ToString("N"));
         readonly IZipClient m_client = new ZipComClient();
 
         public ZipClientTests()
         {
-            Directory.CreateDirectory(m_strRoot);
             // As under the host, no context of the runner's: the dialog's own one carries the worker's reports.
             SynchronizationContext.SetSynchronizationContext(null);
-        }
-
-        public void Dispose()
-        {
-            Directory.Delete(m_strRoot, true);
         }
 
         [Fact]
