@@ -39,17 +39,17 @@ namespace ZipInterop.Tests
         public void CancelInTheDialogFailsEachCallAndRemovesWhatItWrote()
         {
             string strArchive = Path.Combine(m_strRoot, "pack.zip");
-            WhenDialogShows(form => PressCancel(form));
+            WhenDialogShows(PressCancel);
             Assert.False(m_client.OnCompress(new[] { strArchive, WriteFile("a.txt", "first") }));
             Assert.False(File.Exists(strArchive));
 
             string strOne = WriteArchive("one.zip", "a.txt", "b.txt");
             string strTwo = WriteArchive("two.zip", "c.txt");
-            WhenDialogShows(form => PressCancel(form));
+            WhenDialogShows(PressCancel);
             Assert.False(m_client.OnUncompress(new[] { m_strRoot, strOne }));
             Assert.False(Directory.Exists(Path.Combine(m_strRoot, "one")));
 
-            WhenDialogShows(form => PressCancel(form));
+            WhenDialogShows(PressCancel);
             Assert.False(m_client.OnUncompressEx(new[] { m_strRoot, strOne, strTwo }));
             Assert.False(Directory.Exists(Path.Combine(m_strRoot, "one")));
             Assert.False(Directory.Exists(Path.Combine(m_strRoot, "two")));
@@ -106,7 +106,7 @@ namespace ZipInterop.Tests
             new Random(1).NextBytes(bytes);
             string strFile = Path.Combine(m_strRoot, "big.bin");
             File.WriteAllBytes(strFile, bytes);
-            string[] strArrayEnglish = CompressAndReadDialogTexts(strFile);
+            Assert.Equal(new[] { "Packaging Project", "Cancel", "Compressing " + strFile }, CompressAndReadDialogTexts(strFile));
 
             string strLanguages = Path.Combine(Application.StartupPath, "Languages");
             Directory.CreateDirectory(strLanguages);
@@ -121,7 +121,6 @@ namespace ZipInterop.Tests
             {
                 Directory.Delete(strLanguages, true);
             }
-            Assert.Equal(new[] { "Packaging Project", "Cancel", "Compressing " + strFile }, strArrayEnglish);
         }
 
         // Reads the title, the button and the status line once the status line shows, then cancels.
