@@ -149,9 +149,11 @@ namespace ZipInterop
         /// </summary>
         private void FillRectangle(PaintEventArgs e)
         {
-            Brush titleBrush = new SolidBrush(Color.FromArgb(17, 20, 23));
-            Rectangle rect = new Rectangle(0, 0, this.Width, m_dpi.ScaleY(30));
-            e.Graphics.FillRectangle(titleBrush, rect);
+            using (Brush titleBrush = new SolidBrush(Color.FromArgb(17, 20, 23)))
+            {
+                Rectangle rect = new Rectangle(0, 0, this.Width, m_dpi.ScaleY(30));
+                e.Graphics.FillRectangle(titleBrush, rect);
+            }
 
         }
 
@@ -162,9 +164,11 @@ namespace ZipInterop
         {
             
             DPI dpi = new DPI();
-            Pen newPen = new Pen(Color.FromArgb(24, 131, 215), m_dpi.ScaleX(2));
-            Rectangle rect = new Rectangle(0, 0, this.Width, this.Height);
-            e.Graphics.DrawRectangle(newPen, rect);
+            using (Pen newPen = new Pen(Color.FromArgb(24, 131, 215), m_dpi.ScaleX(2)))
+            {
+                Rectangle rect = new Rectangle(0, 0, this.Width, this.Height);
+                e.Graphics.DrawRectangle(newPen, rect);
+            }
         }
 
     }
