@@ -18,7 +18,7 @@ namespace ZipInterop
 
         BackgroundWorker backgroundWorker;
 
-        ProcessType m_eProcessTyp;
+        ProcessType m_eProcessType;
         DPI m_dpi = new DPI();
         IniFileReader m_iniReader; 
         /// <summary>
@@ -48,8 +48,8 @@ namespace ZipInterop
 
             BtnCancel.Text = m_iniReader.ReadString("Common", "IDS_APP_CANCEL", "Cancel");
 
-            m_eProcessTyp = eProcessType;
-            switch (m_eProcessTyp)
+            m_eProcessType = eProcessType;
+            switch (m_eProcessType)
             {
                 case ProcessType.ZIP_PROCESS:
                     Text = m_iniReader.ReadString("CommonDialog", "IDS_COMMON_DLG_EXPORT_PACKAGING", "Packaging Project");
@@ -108,7 +108,7 @@ namespace ZipInterop
             if (e.UserState != null)
             { 
 	            string strInfo = "";
-	            switch (m_eProcessTyp)
+	            switch (m_eProcessType)
 	            {
 	                case ProcessType.ZIP_PROCESS:
                         strInfo = m_iniReader.ReadString("CommonDialog", "IDS_COMMON_DLG_EXPORT_COMPRESSING", "Compressing") + " " + e.UserState.ToString();

@@ -254,9 +254,9 @@ public  class ZipComClient : IZipClient
         { 
             if (!File.Exists(strFilePath))
                 continue;
-            using (FileStream strFs = File.OpenRead(strFilePath))
+            using (FileStream fs = File.OpenRead(strFilePath))
             {
-                nTotalSize += strFs.Length;
+                nTotalSize += fs.Length;
             }
         }
 
@@ -351,19 +351,19 @@ public  class ZipComClient : IZipClient
             
             long nTotalSize = 0;
             int nTotalFileCount = 0;
-            using (ZipInputStream strTempZipStream = new ZipInputStream(File.OpenRead(strUnZipFilePath)))
+            using (ZipInputStream tempZipStream = new ZipInputStream(File.OpenRead(strUnZipFilePath)))
             {
                 ZipEntry theEntry;
-                while ((theEntry = strTempZipStream.GetNextEntry()) != null)
+                while ((theEntry = tempZipStream.GetNextEntry()) != null)
                 {
                     nTotalSize += theEntry.Size;
                     nTotalFileCount++;
                 }
             }
 
-            using (ZipInputStream strZipStream = new ZipInputStream(File.OpenRead(strUnZipFilePath)))
+            using (ZipInputStream zipStream = new ZipInputStream(File.OpenRead(strUnZipFilePath)))
             {
-                if (false == UnZipSingleEntry(strUnZipFilePath, strZipStream, m_strUnZipDirectory, nTotalSize, nTotalFileCount, true))
+                if (false == UnZipSingleEntry(strUnZipFilePath, zipStream, m_strUnZipDirectory, nTotalSize, nTotalFileCount, true))
                 {
                     return false;
                 }
@@ -399,19 +399,19 @@ public  class ZipComClient : IZipClient
                 long nTotalSize = 0;
                 int nTotalEntryCount = 0;
 
-                using (ZipInputStream strTempZipStream = new ZipInputStream(File.OpenRead(strZipFile)))
+                using (ZipInputStream tempZipStream = new ZipInputStream(File.OpenRead(strZipFile)))
                 {
                     ZipEntry theEntry;
-                    while ((theEntry = strTempZipStream.GetNextEntry()) != null)
+                    while ((theEntry = tempZipStream.GetNextEntry()) != null)
                     {
                         nTotalSize += theEntry.Size;
                         nTotalEntryCount++;
                     }
                 }
 
-                using (ZipInputStream strZipStream = new ZipInputStream(File.OpenRead(strZipFile)))
+                using (ZipInputStream zipStream = new ZipInputStream(File.OpenRead(strZipFile)))
                 {
-                    if (false == UnZipSingleEntry(strZipFile, strZipStream, m_strUnZipDirectory, nTotalSize, nTotalEntryCount, false))
+                    if (false == UnZipSingleEntry(strZipFile, zipStream, m_strUnZipDirectory, nTotalSize, nTotalEntryCount, false))
                     {
                         return false;
                     }
@@ -431,45 +431,45 @@ public  class ZipComClient : IZipClient
         }
     }
     /// <summary>
-    /// Extracts every entry under strDirecotryPath\&lt;archive name without extension&gt;. That
+    /// Extracts every entry under strDirectoryPath\&lt;archive name without extension&gt;. That
     /// folder must already exist, or the archive fails.
     /// </summary>
-    private bool UnZipSingleEntry(string strZipFilePath, ZipInputStream zipStream, string strDirecotryPath, Int64 lTotalSize, Int32 nEntryCount, bool bReportEntry)
+    private bool UnZipSingleEntry(string strZipFilePath, ZipInputStream zipStream, string strDirectoryPath, Int64 lTotalSize, Int32 nEntryCount, bool bReportEntry)
     {
 
-        Int64 nRecivedSize = 0;
-        int nEntriesCount = 0;
+        Int64 nReceivedSize = 0;
+        int nEntriesDone = 0;
         int nProgress = 0;
 
         ZipEntry theEntry;
         while ((theEntry = zipStream.GetNextEntry()) != null)
         {
             Thread.Sleep(10);
-            ++nEntriesCount;
+            ++nEntriesDone;
             string strFileName = Path.GetFileNameWithoutExtension(strZipFilePath);
 
-            string strUnZipDirecotryPath = Path.Combine(strDirecotryPath, strFileName);
-            if (!Directory.Exists(strUnZipDirecotryPath))
+            string strUnZipDirectoryPath = Path.Combine(strDirectoryPath, strFileName);
+            if (!Directory.Exists(strUnZipDirectoryPath))
                 return false;
 
-            string directoryName = theEntry.Name;
-            string pathToZip = Path.Combine(strUnZipDirecotryPath, directoryName);
+            string entryName = theEntry.Name;
+            string entryPath = Path.Combine(strUnZipDirectoryPath, entryName);
 
             // Entries whose resolved path falls outside the target folder, such as names
             // containing ..\, are skipped.
-            if (!IsInsideDirectory(strUnZipDirecotryPath, pathToZip))
+            if (!IsInsideDirectory(strUnZipDirectoryPath, entryPath))
                 continue;
 
-            if (!Directory.Exists(Path.GetDirectoryName(pathToZip)))
-                Directory.CreateDirectory(Path.GetDirectoryName(pathToZip));
+            if (!Directory.Exists(Path.GetDirectoryName(entryPath)))
+                Directory.CreateDirectory(Path.GetDirectoryName(entryPath));
 
             // A name ending in a separator is a folder entry. Its folder was created above and no
             // file is written.
-            if (!pathToZip.Replace('/', '\\').EndsWith(@"\"))
+            if (!entryPath.Replace('/', '\\').EndsWith(@"\"))
             {
                 if(m_worker.WorkerReportsProgress & bReportEntry)
-	                m_worker.ReportProgress(nProgress, pathToZip);
-                using (FileStream streamWriter = File.Create(pathToZip))
+	                m_worker.ReportProgress(nProgress, entryPath);
+                using (FileStream streamWriter = File.Create(entryPath))
                 {
                     int read = 0;
                     byte[] buffer = new byte[1024 * 1024 * 4];
@@ -478,12 +478,12 @@ public  class ZipComClient : IZipClient
                         streamWriter.Write(buffer, 0, read);
                         if (m_worker.WorkerReportsProgress)
                         {
-                            nRecivedSize += read;
+                            nReceivedSize += read;
                             // Header sizes can be unknown and sum to zero or less, so byte
                             // progress is used only for a positive total. It is clamped to 0..100.
                             if (lTotalSize > 0)
                             {
-                                nProgress = (int)(((double)nRecivedSize / (double)lTotalSize) * 100);
+                                nProgress = (int)(((double)nReceivedSize / (double)lTotalSize) * 100);
                                 nProgress = nProgress > 100 ? 100 : nProgress;
                                 nProgress = nProgress < 0 ? 0 : nProgress;
                                 m_worker.ReportProgress(nProgress);
@@ -504,7 +504,7 @@ public  class ZipComClient : IZipClient
                             if (nEntryCount <= 0)
                                 nProgress = 0;
                             else
-                                nProgress = (int)(((double)nEntriesCount / (double)nEntryCount) * 100);
+                                nProgress = (int)(((double)nEntriesDone / (double)nEntryCount) * 100);
                             nProgress = nProgress > 100 ? 100 : nProgress;
                             nProgress = nProgress < 0 ? 0 : nProgress;
                             m_worker.ReportProgress(nProgress);
