@@ -162,8 +162,6 @@ namespace ZipInterop
         /// </summary>
         private void DrawRectangle(PaintEventArgs e)
         {
-            
-            DPI dpi = new DPI();
             using (Pen newPen = new Pen(Color.FromArgb(24, 131, 215), m_dpi.ScaleX(2)))
             {
                 Rectangle rect = new Rectangle(0, 0, this.Width, this.Height);

@@ -33,7 +33,7 @@ namespace ZipInterop
             rec.Height -= m_dpi.ScaleY(4);
             // The fill is the Value/Maximum share of the width, less a two-unit inset on each
             // side. At Value 50 of 100 on a 200-wide bar at 96 DPI it is 96 wide.
-            rec.Width = (int)(rec.Width * ((double)Value / (double)Maximum)) - m_dpi.ScaleX(4);
+            rec.Width = (int)(rec.Width * ((double)Value / Maximum)) - m_dpi.ScaleX(4);
             using (SolidBrush barBrush = new SolidBrush(Color.FromArgb(20, 115, 230)))
             {
                 e.Graphics.FillRectangle(barBrush, m_dpi.ScaleX(2), m_dpi.ScaleY(2), rec.Width,  rec.Height);

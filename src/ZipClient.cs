@@ -80,7 +80,6 @@ public  class ZipComClient : IZipClient
     public void Register(long[] pCallbackFuncs)
     {
 
-        callbackFunctions = new long[10];
         callbackFunctions = pCallbackFuncs;
 
     }
@@ -290,8 +289,7 @@ public  class ZipComClient : IZipClient
     {
         if (!File.Exists(strFilePath))
             return true;
-        FileStream fs = null;
-        using (fs = File.OpenRead(strFilePath))
+        using (FileStream fs = File.OpenRead(strFilePath))
         {
             ZipEntry entry = new ZipEntry(Path.GetFileName(strFilePath));
             entry.DateTime = DateTime.Now;
@@ -307,7 +305,7 @@ public  class ZipComClient : IZipClient
                 if (m_worker.WorkerReportsProgress)
                 {
                     lCurrentSize += read;
-                    nProgress = (int)(((double)lCurrentSize / (double)lTotalSize) * 100);
+                    nProgress = (int)(((double)lCurrentSize / lTotalSize) * 100);
                     m_worker.ReportProgress(nProgress);
                 }
 
@@ -341,7 +339,6 @@ public  class ZipComClient : IZipClient
     /// </summary>
     private bool UnZipSingleFile()
     {
-        bool bSuccess = true;
 
         string strUnZipFilePath = m_strUnZipFilePath;
 
@@ -372,9 +369,8 @@ public  class ZipComClient : IZipClient
         }
         catch (Exception ex)
         {
-            bSuccess = false;
             MessageBox.Show("Uncompress failed\r\n" + ex.Message);
-            return bSuccess;
+            return false;
         }
         finally
         {
@@ -388,7 +384,6 @@ public  class ZipComClient : IZipClient
     /// </summary>
     private bool UnZipMultipleFiles()
     {
-        bool bSuccess = true;
         try
         {
             foreach (var strZipFile in m_strArrayZippedFilePaths)
@@ -421,9 +416,8 @@ public  class ZipComClient : IZipClient
         }
         catch (Exception ex)
         {
-            bSuccess = false;
             MessageBox.Show("Uncompress failed\r\n" + ex.Message);
-            return bSuccess;
+            return false;
         }
         finally
         {
@@ -483,7 +477,7 @@ public  class ZipComClient : IZipClient
                             // progress is used only for a positive total. It is clamped to 0..100.
                             if (lTotalSize > 0)
                             {
-                                nProgress = (int)(((double)nReceivedSize / (double)lTotalSize) * 100);
+                                nProgress = (int)(((double)nReceivedSize / lTotalSize) * 100);
                                 nProgress = nProgress > 100 ? 100 : nProgress;
                                 nProgress = nProgress < 0 ? 0 : nProgress;
                                 m_worker.ReportProgress(nProgress);
@@ -504,7 +498,7 @@ public  class ZipComClient : IZipClient
                             if (nEntryCount <= 0)
                                 nProgress = 0;
                             else
-                                nProgress = (int)(((double)nEntriesDone / (double)nEntryCount) * 100);
+                                nProgress = (int)(((double)nEntriesDone / nEntryCount) * 100);
                             nProgress = nProgress > 100 ? 100 : nProgress;
                             nProgress = nProgress < 0 ? 0 : nProgress;
                             m_worker.ReportProgress(nProgress);
