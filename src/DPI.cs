@@ -5,8 +5,8 @@ namespace ZipInterop
 {
     class DPI
     {
-        private float fDPI_X = 96;
-        private float fDPI_Y = 96;
+        private float fDPI_X = m_nDefaultDPI_X;
+        private float fDPI_Y = m_nDefaultDPI_Y;
 
         private const uint m_nDefaultDPI_X = 96;
         private const uint m_nDefaultDPI_Y = 96;
